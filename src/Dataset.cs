@@ -73,6 +73,9 @@ namespace tests_gui
 				if (type == 8)
 				{
 					byte[] bytes = dr.ReadBytes(784);
+					// A short read means end of data here too.
+					if (bytes.Length < 784)
+						return;
 					s.image = new byte[841];
 					// MNIST 28 x 28 images are copied into a 29 x 29 buffer, leaving the last row
 					// and column zero.

@@ -28,7 +28,7 @@ namespace tests_gui
 			stime = System.DateTime.Now.ToString();
 			stime = stime.Replace(':','-');
 			stime = stime.Replace('/','-');
-			dir = System.Windows.Forms.Application.StartupPath + @"\" + stime;
+			dir = Path.Combine(System.Windows.Forms.Application.StartupPath, stime);
 			Directory.CreateDirectory( getDir() );
 
 			this.trainer = trainer;
@@ -46,7 +46,7 @@ namespace tests_gui
 		}
 
 		public string getDir() { return dir;}
-		public string getEpochDir() { return dir +@"\"+ epoch.ToString();}
+		public string getEpochDir() { return Path.Combine(dir, epoch.ToString());}
 
 		public void addError(int image_index, char label, char recog_result)
 		{
@@ -58,7 +58,7 @@ namespace tests_gui
 
 		public void log(string[] lines)
 		{
-			sw = new StreamWriter(getDir()+@"\log.txt");
+			sw = new StreamWriter(Path.Combine(getDir(), "log.txt"));
 			
 			foreach(string l in lines)
 			{
@@ -71,7 +71,7 @@ namespace tests_gui
 
 		public void endEpoch()
 		{
-			sw = new StreamWriter(getEpochDir()+@"\errors.txt");
+			sw = new StreamWriter(Path.Combine(getEpochDir(), "errors.txt"));
 
 			lines.Sort();
 			foreach(string l in lines)
@@ -118,7 +118,7 @@ namespace tests_gui
 				}
 			}
 
-			big.Save(getEpochDir() +@"\errors.png");
+			big.Save(Path.Combine(getEpochDir(), "errors.png"));
 		}
 	}
 }
