@@ -56,7 +56,7 @@ namespace tests_gui
 				td.endEpoch();
 				trainer.eta *= trainer.rate;
 
-				string line = string.Format("epoch {0}: train {1} errors of {2}, mse {3:F4}; test {4} errors of {5}, mse {6:F4}; time {7:F1} s, {8:F1} s",
+				string line = string.Format("epoch {0}: train errors {1}/{2}, mse {3:F4}; test errors {4}/{5}, mse {6:F4}; {7:F0} s, {8:F0} s",
 					epoch, trainer.train_errors, trainer.epoch_size, trainer.train_mse / trainer.epoch_size,
 					trainer.test_errors, trainer.test_size, trainer.test_mse / trainer.test_size, trainer.training_time, trainer.test_time);
 

@@ -46,6 +46,30 @@ namespace tests_gui.tests
 			Assert.True(trainer.test_mse < first);
 		}
 
+		// each output bias moves by eta / (miu + h / divisor) times its gradient (o - t) f'(a),
+		// h being f'(a)^2 for the one sample that backHessian saw
+		[Fact]
+		public void learnsWithHessianSteps()
+		{
+			CNN cnn = new CNN(0, 50, 100, 3);
+			double[] image = new Sample(sample(0, Mnist.bar(8, true))).image;
+			float[] before = cnn.getParameters();
+
+			cnn.initHessian();
+			double[] o = cnn.feedForward(image);
+			cnn.backHessian();
+			cnn.prepareHessian(0.002, 0.25, 2);
+			cnn.learnSample(image, 1);
+
+			float[] after = cnn.getParameters();
+			for (int i = 0; i < 3; i++)
+			{
+				double t = o[i] / 1.7159, d = 1.7159 * 2 / 3 * (1 - t * t);
+				double step = 0.002 / (0.25 + d * d / 2);
+				Assert.Equal(-step * (o[i] - (i == 1 ? 1 : -1)) * d, after[after.Length - 3 + i] - before[before.Length - 3 + i], 6);
+			}
+		}
+
 		[Fact]
 		public void convolvesRowsUpToMcalc()
 		{
