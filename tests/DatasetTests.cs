@@ -58,11 +58,7 @@ namespace tests_gui.tests
 		[Fact]
 		public void keepsSamplesBeforeShortData()
 		{
-			string d = Mnist.dir();
-			Mnist.write8(Path.Combine(d, "l"), Path.Combine(d, "i"), new byte[] { 1, 2, 3 }, new[] { Mnist.bar(1, true), Mnist.bar(2, true) });
-
-			Dataset set = new Dataset();
-			set.read_files(Path.Combine(d, "l"), Path.Combine(d, "i"));
+			Dataset set = Mnist.read8(new byte[] { 1, 2, 3 }, Mnist.bar(1, true), Mnist.bar(2, true));
 
 			Assert.Equal(2, set.samples.Count);
 		}

@@ -31,6 +31,16 @@ namespace tests_gui.tests
 			}
 		}
 
+		// a Dataset read from such a pair
+		public static Dataset read8(byte[] lb, params byte[][] img)
+		{
+			string d = dir();
+			write8(Path.Combine(d, "l"), Path.Combine(d, "i"), lb, img);
+			Dataset set = new Dataset();
+			set.read_files(Path.Combine(d, "l"), Path.Combine(d, "i"));
+			return set;
+		}
+
 		// a 28 x 28 image, dark but for a bright bar: row r if horizontal, else column r
 		public static byte[] bar(int r, bool horizontal)
 		{

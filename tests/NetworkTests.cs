@@ -6,25 +6,10 @@ namespace tests_gui.tests
 {
 	public class NetworkTests
 	{
-		static CharSample sample(int label, byte[] image)
-		{
-			CharSample s = new CharSample();
-			s.label = label;
-			s.image = new byte[841];
-			for (int i = 0; i < 28; i++)
-				for (int j = 0; j < 28; j++)
-					s.image[i + 29 * j] = image[i + 28 * j];
-			return s;
-		}
-
 		[Fact]
 		public void learnsToRecognizeEachPattern()
 		{
-			Dataset set = new Dataset();
-			set.labels.AddRange(new[] { "h", "v", "w" });
-			set.samples.Add(sample(0, Mnist.bar(8, true)));
-			set.samples.Add(sample(1, Mnist.bar(8, false)));
-			set.samples.Add(sample(2, Mnist.bar(20, true)));
+			Dataset set = Mnist.read8(new byte[] { 0, 1, 2 }, Mnist.bar(8, true), Mnist.bar(8, false), Mnist.bar(20, true));
 
 			Trainer trainer = new Trainer(new CNN(0, 50, 100, 3), set, set);
 			trainer.distort = false;
@@ -52,7 +37,7 @@ namespace tests_gui.tests
 		public void learnsWithHessianSteps()
 		{
 			CNN cnn = new CNN(0, 50, 100, 3);
-			double[] image = new Sample(sample(0, Mnist.bar(8, true))).image;
+			double[] image = Mnist.read8(new byte[] { 0 }, Mnist.bar(8, true)).getSample(0).image;
 			float[] before = cnn.getParameters();
 
 			cnn.initHessian();
@@ -102,12 +87,12 @@ namespace tests_gui.tests
 			foreach (string f in new[] { "final_dist.bmp", "img_initial.bmp", "img_distorted.bmp" })
 				File.Delete(f);
 			Sample.initializeDistortions(2.6, 6.0, 0.15, 1.5);
-			Sample s = new Sample(sample(4, Mnist.bar(14, false)));
+			Sample s = Mnist.read8(new byte[] { 4 }, Mnist.bar(14, false)).getSample(0);
 			s.debug = true;
 
 			Sample d = s.distort(2.6, 6.0, 0.15, 1.5);
 
-			Assert.Equal(4, d.label);
+			Assert.Equal(s.label, d.label);
 			Assert.All(d.image, v => Assert.InRange(v, -1.0, 1.0));
 			Assert.NotEqual(s.image, d.image);
 			foreach (string f in new[] { "final_dist.bmp", "img_initial.bmp", "img_distorted.bmp" })
