@@ -12,11 +12,9 @@ namespace tests_gui.tests
 			string d = Mnist.dir();
 			byte[] img = Mnist.bar(3, true);
 			img[5 * 28 + 7] = 100;
-			Mnist.write8(Path.Combine(d, "l"), Path.Combine(d, "i"), new byte[] { 3, 7, 3 }, new[] { img, Mnist.bar(4, false), img });
 			Mnist.write8(Path.Combine(d, "tl"), Path.Combine(d, "ti"), new byte[] { 5, 7 }, new[] { img, img });
 
-			Dataset train = new Dataset();
-			train.read_files(Path.Combine(d, "l"), Path.Combine(d, "i"));
+			Dataset train = Mnist.read8(new byte[] { 3, 7, 3 }, img, Mnist.bar(4, false), img);
 			Dataset test = new Dataset();
 			test.labels = train.labels;
 			test.read_files(Path.Combine(d, "tl"), Path.Combine(d, "ti"));
