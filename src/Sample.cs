@@ -50,6 +50,7 @@ namespace tests_gui
 			b.Save(name);
 			g.Dispose();
 			b.Dispose();
+			p.Dispose();
 		}
 
 
@@ -64,9 +65,13 @@ namespace tests_gui
 				{
 					int c = (int)((image[i*29+j]+1)*127);
 					c = 255-c;
-					g.FillRectangle( new SolidBrush(Color.FromArgb(c,c,c)),i*5 + 5,j*5 +5, 5,5);
+					using (SolidBrush sb = new SolidBrush(Color.FromArgb(c,c,c)))
+						g.FillRectangle( sb,i*5 + 5,j*5 +5, 5,5);
 				}
 			b.Save(name);
+			g.Dispose();
+			b.Dispose();
+			p.Dispose();
 		}
 
 		public static void fconvolution(float[,] m, float[,] cm, int N, float[] kernel, int K)

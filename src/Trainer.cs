@@ -124,8 +124,8 @@ namespace tests_gui
 			
 			for(int i = N-1; i > 0; i--)
 			{
-				// r.Next(i) returns 0..i-1, so an element never stays in place.
-				int j = r.Next(i);
+				// r.Next(i + 1) returns 0..i, so every order is as likely.
+				int j = r.Next(i + 1);
 				int temp = v[j];
 				v[j] = v[i];
 				v[i] = temp;

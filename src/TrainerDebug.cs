@@ -119,6 +119,7 @@ namespace tests_gui
 			}
 
 			big.Save(Path.Combine(getEpochDir(), "errors.png"));
+			big.Dispose();
 		}
 	}
 }
