@@ -35,10 +35,10 @@ namespace tests_gui
 
 				if (type == 8)
 				{
-					n2 = (int)lr.ReadByte();
-					n2 = (n2 << 8) + (int)lr.ReadByte();
-					n2 = (n2 << 8) + (int)lr.ReadByte();
-					n2 = (n2 << 8) + (int)lr.ReadByte();
+					n2 = lr.ReadByte();
+					n2 = (n2 << 8) + lr.ReadByte();
+					n2 = (n2 << 8) + lr.ReadByte();
+					n2 = (n2 << 8) + lr.ReadByte();
 				}
 				else
 					n2 = lr.ReadInt32();

@@ -101,11 +101,11 @@ namespace tests_gui
 			// padding for the convolution.
 			for(i = 0; i < N - largo - 1 ; i++)
 				for (j = 0; j < N - largo - 1 ; j++)
-					dx[i,j] = (float)( (double)r.NextDouble()*2.0 - 1.0);
+					dx[i,j] = (float)( r.NextDouble()*2.0 - 1.0);
 
 			for(i = 0; i < N - largo - 1 ; i++)
 				for (j = 0; j < N - largo - 1 ; j++)
-					dy[i,j] = (float)( (double)r.NextDouble()*2.0 - 1.0);
+					dy[i,j] = (float)( r.NextDouble()*2.0 - 1.0);
 
 			int k = largo/2;
 			// Gaussian kernel centred on index 5; with sigma 2.6 the taps fall off to about 0.02

@@ -100,7 +100,7 @@ namespace tests_gui
 
 					for(int j = 0; j < bData.Height ; j++)
 					{
-						byte* line = (byte*)(IntPtr)bData.Scan0 + j * bData.Stride;
+						byte* line = (byte*)bData.Scan0 + j * bData.Stride;
 
 						for(int t = 0; t < bData.Width ; t++)
 						{
