@@ -58,7 +58,6 @@ namespace tests_gui
 		{
 			Bitmap b = new Bitmap(290,290);
 			Graphics g = Graphics.FromImage(b);
-			Pen p = new Pen(Brushes.Red);
 
 			for(int i = 0; i < 29; i++)
 				for (int j = 0; j < 29; j++)
@@ -71,7 +70,6 @@ namespace tests_gui
 			b.Save(name);
 			g.Dispose();
 			b.Dispose();
-			p.Dispose();
 		}
 
 		public static void fconvolution(float[,] m, float[,] cm, int N, float[] kernel, int K)

@@ -186,13 +186,11 @@ namespace tests_gui
 		// Run forever
 		public void run()
 		{
-			int j = 0;
 			over = false;
 
 			while (!this.over)
 			{
 				one_epoch();
-				j++;
 				// Learning rate decays geometrically, halving each epoch with the default rate
 				// 0.5.
 				this.eta*=rate;
